@@ -115,6 +115,7 @@ public static class Scenes {
 		c.m_menuUI = Panel ("Menu");
 		c.m_gameUI = Panel ("GameUI", null, false);
 		c.m_score = New<TextMeshProUGUI> ("Score", c.m_gameUI);
+		c.m_score.text = "0%";
 		c.m_levelCurrent = New<Text> ("LevelCurrent");
 		c.m_levelNext = New<Text> ("LevelNext");
 		c.m_levelProgression = New<Slider> ("LevelProgression");
@@ -147,7 +148,7 @@ public static class Scenes {
 		controller.m_curve = new AnimationCurve (new Keyframe (0, 720), new Keyframe (4, 0));
 	}
 
-	/// <summary>One command; a touch or a press takes a frame.</summary>
+	/// <summary>One command; a touch or a press takes a frame, and a scene it loads one more.</summary>
 	public static void Run(string p_line) {
 		string[] words = p_line.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0) {
@@ -184,6 +185,9 @@ public static class Scenes {
 			throw new FormatException ();
 		}
 		Engine.Step (Frame);
+		if (controller != Object.FindObjectOfType<GameController> ()) {
+			Engine.Step (Frame);
+		}
 	}
 
 	/// <summary>A touch reaches the handlers on every raycast target.</summary>
