@@ -47,9 +47,7 @@ public static class Scenes {
 	}
 
 	private static T New<T>(string p_name, GameObject p_parent = null) where T : Component, new() {
-		GameObject go = new GameObject (p_name);
-		go.transform.parent = p_parent?.transform;
-		return go.AddComponent<T> ();
+		return Panel (p_name, p_parent).AddComponent<T> ();
 	}
 
 	private static GameObject Panel(string p_name, GameObject p_parent = null, bool p_active = true) {

@@ -14,10 +14,15 @@ using Object = UnityEngine.Object;
 public abstract class GameTest {
 	protected GameTest() {
 		Application.persistentDataPath = Directory.CreateTempSubdirectory ("game-tests").FullName;
-		Engine.Reset ();
 		Game.AutoStart = false;
 		IronSource.Agent.rewardedVideoReady = true;
 		IronSource.Agent.closesBeforeReward = false;
+		Restart ();
+	}
+
+	/// <summary>Destroys everything, so that Game wakes again and loads the save.</summary>
+	protected static void Restart() {
+		Engine.Reset ();
 		Scenes.Load ("Game");
 	}
 

@@ -52,8 +52,7 @@ public class PlayTests : GameTest {
 		Scenes.Wait (0.5f);
 		Assert.True (Lines [0].transform.position.magnitude < distance);
 
-		Engine.Reset ();
-		Scenes.Load ("Game");
+		Restart ();
 		Line (90, 1, 1f);
 		Scenes.Wait (1.4f);
 		distance = Lines [0].transform.position.magnitude;
@@ -115,8 +114,7 @@ public class PlayTests : GameTest {
 		Assert.False (C.m_bonus.activeSelf);
 		Assert.True (Game.HasSkin (1));
 		Assert.Equal (1, Game.User.m_skinSelected);
-		Engine.Reset ();
-		Scenes.Load ("Game");
+		Restart ();
 		Assert.Equal (2, Game.User.m_level);
 		Assert.Equal ("2", C.m_levelCurrent.text);
 	}

@@ -12,8 +12,7 @@ public class SaveTests : GameTest {
 		Game.User.m_level = 6;
 		Game.SaveUser ();
 		StringWriter log = Capture ();
-		Engine.Reset ();
-		Scenes.Load ("Game");
+		Restart ();
 		Game game = Object.FindObjectOfType<Game> ();
 		C.Retry ();
 		Scenes.Wait (0.1f);
@@ -31,8 +30,7 @@ public class SaveTests : GameTest {
 		Game.User.m_skins.Add (4);
 		Game.SaveUser ();
 		Assert.DoesNotContain ("m_level", File.ReadAllText (UserData.Path));
-		Engine.Reset ();
-		Scenes.Load ("Game");
+		Restart ();
 		Assert.Equal (7, Game.User.m_level);
 		Assert.Equal (1.5f, Game.User.m_coefDifficulty);
 		Assert.True (Game.User.m_shield);
@@ -42,8 +40,7 @@ public class SaveTests : GameTest {
 	[Fact]
 	public void LoadOverwritesOnlySavedFieldsAndResetStartsOver() {
 		File.WriteAllText (UserData.Path, CryptoSystem.Encryption ("{\"m_level\":4}"));
-		Engine.Reset ();
-		Scenes.Load ("Game");
+		Restart ();
 		Assert.Equal (4, Game.User.m_level);
 		Assert.Equal (1f, Game.User.m_coefDifficulty);
 		Assert.Equal (new[] { 0 }, Game.User.m_skins);

@@ -52,8 +52,7 @@ public class SceneTests : GameTest {
 		Scenes.Run ("press skin 3");
 		Assert.False (C.m_collectionUI.activeSelf);
 		Assert.All (C.m_characters, c => Assert.Equal ("skin_03", c.GetComponent<SpriteRenderer> ().sprite.name));
-		Engine.Reset ();
-		Scenes.Load ("Game");
+		Restart ();
 		Assert.Equal (3, Game.User.m_skinSelected);
 	}
 
