@@ -375,6 +375,8 @@ public class GameController : MonoBehaviour
 					// play, so later lines come faster.
 					float coef = Game.User.m_coefDifficulty * Mathf.Lerp (3f, 10f, ((float)Game.User.m_level) / 25f) + _time / 20f;
 					bool randomLeftRight = Random.Range (0,2) == 0 ? true : false;
+					// Only the lines that count are pending: reversing lines never do.
+					int pending = DestroyableCount - Move.ReverseCount;
 
 					for (int i = 0; i < pattern.m_elements.Count; i++) {
 						PatternElement element = pattern.m_elements [i];
@@ -383,8 +385,8 @@ public class GameController : MonoBehaviour
 						float distance = 14f + element.m_distanceOffset;
 						int type = randomLeftRight ? (element.m_type + 1) % 2 : element.m_type;
 						// Lines that would exceed the objective are skipped; reversing lines are
-						// always spawned, since they never count.
-						if (element.m_reverse > 0f || _levelProgression + DestroyableCount + i < _levelObjective) {
+						// always spawned, and only the others add to the pending ones.
+						if (element.m_reverse > 0f || _levelProgression + pending++ < _levelObjective) {
 							GenerateLine (angle, speed, distance, type, element.m_reverse);
 						}
 					}

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public class Move : MonoBehaviour
 {
+	/// <summary>
+	/// Counts the reversing lines alive, from Init to OnDestroy.
+	/// </summary>
+	public static int ReverseCount = 0;
 	public float m_speed;
 	private Transform _transform;
 	private Vector3 _direction;
@@ -14,6 +18,9 @@ public class Move : MonoBehaviour
 	/// </summary>
 	public void Init(float p_speed, float p_reverse = 0) {
 		_reverse = p_reverse;
+		if (_reverse > 0) {
+			ReverseCount++;
+		}
 		m_speed = p_speed;
 		float angle = _transform.eulerAngles.z;
 		_direction = new Vector3 (-Mathf.Cos (angle * Mathf.Deg2Rad), -Mathf.Sin (angle * Mathf.Deg2Rad), 0);
@@ -21,6 +28,12 @@ public class Move : MonoBehaviour
 
 	private void Awake() {
 		_transform = transform;
+	}
+
+	private void OnDestroy() {
+		if (_reverse > 0) {
+			ReverseCount--;
+		}
 	}
 
 	/// <summary>

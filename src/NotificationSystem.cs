@@ -63,16 +63,17 @@ public static class NotificationSystem {
 		
 		Type messageType = message.GetType();
 		
-		// Handlers run from last to first, so a handler that has died can be removed while
-		// iterating.
+		// Handlers run from last to first over a copy of the list, so a handler that has died can
+		// be removed while iterating, even by a handler that publishes again.
 		if (_handlers.TryGetValue (messageType, out List<WeakNotificationHandler> list))
 		{
 			lock (_handlers)
 			{
-				for (int i = list.Count - 1; i >= 0; --i) {
-					WeakNotificationHandler handler = list [i];	
+				WeakNotificationHandler[] handlers = list.ToArray ();
+				for (int i = handlers.Length - 1; i >= 0; --i) {
+					WeakNotificationHandler handler = handlers [i];	
 					if (!handler.Handle(message)) {
-						list.RemoveAt(i);
+						list.Remove(handler);
 					}
 				}
 			}

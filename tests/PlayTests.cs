@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Bloop;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -62,6 +63,13 @@ public class PlayTests : GameTest {
 		Assert.Empty (Lines);
 		Assert.Equal (0f, Progress);
 		Assert.False (GameController.IsGameOver);
+
+		// A reversing line still in play does not hold back the last line of the objective.
+		Restart ();
+		typeof (GameController).GetField ("_levelProgression", BindingFlags.Instance | BindingFlags.NonPublic).SetValue (C, Objective - 1f);
+		Line (90, 1, 1f);
+		Scenes.Run ("touch 540 960");
+		Assert.Contains (Lines, l => Get<float> (l.GetComponent<Move> (), "_reverse") == 0f);
 	}
 
 	[Fact]
