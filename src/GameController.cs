@@ -107,7 +107,7 @@ public class GameController : MonoBehaviour
 
 		// Speed rises from 3 at level 0 to 10 at level 25 and stays there, as Lerp clamps. For
 		// example, at level 10 it is 3 + 7 × 0.4 = 5.8, times the difficulty coefficient.
-		float coef = Game.User.m_coefDifficulty * Mathf.Lerp (3f, 10f, ((float)Game.User.m_level) / 25f);
+		float coef = Game.User.m_coefDifficulty * Mathf.Lerp (3f, 10f, Game.User.m_level / 25f);
 		float levelTime = m_levelObjective.Evaluate(Game.User.m_level);
 		
 		float time = 0f;
@@ -373,8 +373,8 @@ public class GameController : MonoBehaviour
 					float firstAngle = (Random.Range (0, 2) == 0 ? Random.Range (40, 140) : Random.Range (-40, -140));
 					// This matches the speed in GenerateLevel, plus 1 more for every 20 seconds of
 					// play, so later lines come faster.
-					float coef = Game.User.m_coefDifficulty * Mathf.Lerp (3f, 10f, ((float)Game.User.m_level) / 25f) + _time / 20f;
-					bool randomLeftRight = Random.Range (0,2) == 0 ? true : false;
+					float coef = Game.User.m_coefDifficulty * Mathf.Lerp (3f, 10f, Game.User.m_level / 25f) + _time / 20f;
+					bool randomLeftRight = Random.Range (0,2) == 0;
 					// Only the lines that count are pending: reversing lines never do.
 					int pending = DestroyableCount - Move.ReverseCount;
 
