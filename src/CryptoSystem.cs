@@ -2,7 +2,6 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Holds the key used to encrypt and decrypt the save data; every helper here builds a fresh AES
