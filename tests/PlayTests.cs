@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Bloop;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -65,8 +64,8 @@ public class PlayTests : GameTest {
 		Assert.False (GameController.IsGameOver);
 
 		// A reversing line still in play does not hold back the last line of the objective.
-		Restart ();
-		typeof (GameController).GetField ("_levelProgression", BindingFlags.Instance | BindingFlags.NonPublic).SetValue (C, Objective - 1f);
+		Game.User.m_continue = 0.99f;
+		Reload ();
 		Line (90, 1, 1f);
 		Scenes.Run ("touch 540 960");
 		Assert.Contains (Lines, l => Get<float> (l.GetComponent<Move> (), "_reverse") == 0f);
